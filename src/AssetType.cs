@@ -1,0 +1,11 @@
+namespace VelroNor
+{
+	/// <summary>
+	/// Kinds of loaded assets.
+	/// </summary>
+	public enum AssetType
+	{
+		SpriteFont,
+		SpriteAsset,
+	}
+}
