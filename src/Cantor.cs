@@ -40,7 +40,7 @@ namespace VelroNor
 			Helpers.EnableButtons(buttons, true);
 			// The tutorial only starts when arriving from the town screen, not when returning from
 			// a sub-dialog.
-			if (ctrl.LastDialog == (int)GameDialogs.TraderPlace)
+			if (ctrl.LastDialog == (int)GameDialogs.Town)
 			{
 				if (!Trader.TraderManager.Instance.IsTutorialFinished(Trader.Tutorials.CantorStart))
 				{
@@ -49,7 +49,7 @@ namespace VelroNor
 					// if the popup is closed early.
 					Trader.TraderManager.Instance.SetTutorialFinished(Trader.Tutorials.CantorStart);
 					ctrl.GetDialog<TutorialPopup>(GameDialogs.TutorialPopup).Setup(3, Trader.Tutorials.Cantor);
-					ctrl.SetDialog(GameDialogs.TutorialPopup);
+					ctrl.SetDialog((int)GameDialogs.TutorialPopup);
 				}
 			}
 		}
@@ -98,28 +98,28 @@ namespace VelroNor
 
 		public void Button_Back( Button source )
 		{
-			ctrl.SetDialog(GameDialogs.TraderPlace);
+			ctrl.SetDialog((int)GameDialogs.Town);
 		}
 		public void Button_Diamonds( Button source )
 		{
 			HideButtons();
-			ctrl.SetDialog(GameDialogs.CantorDiamonds);
+			ctrl.SetDialog((int)GameDialogs.SellDiamonds);
 		}
 		public void Button_BuyCart( Button source )
 		{
 			HideButtons();
-			ctrl.SetDialog(GameDialogs.CantorBuyCart);
+			ctrl.SetDialog((int)GameDialogs.BuyCartPopup);
 		}
 		public void Button_SellCart( Button source )
 		{
 			HideButtons();
-			ctrl.SetDialog(GameDialogs.CantorSellCart);
+			ctrl.SetDialog((int)GameDialogs.SellCartPopup);
 		}
 		public void Button_Quest( Button source )
 		{
 			HideButtons();
 			ctrl.GetDialog<QuestPopup>(GameDialogs.QuestPopup).SetCaller(currentQuest, GameDialogs.Cantor);
-			ctrl.SetDialog(GameDialogs.QuestPopup);
+			ctrl.SetDialog((int)GameDialogs.QuestPopup);
 		}
 
 		public void HideButtons()

@@ -348,7 +348,7 @@ namespace VelroNor
 		
 		public void Button_Credits_Close(Button source)
 		{
-			ctrl.SetDialog((int)MenuDialog.Main);
+			ctrl.SetDialog((int)MenuDialog.MainButtons);
 		}
 	}
 }

@@ -1,4 +1,4 @@
-using VelroNor.Trader;
+using Trader;
 
 namespace VelroNor
 {

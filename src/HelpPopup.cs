@@ -281,7 +281,7 @@ namespace VelroNor
 					// Each touch unit moves the text 22 units.
 					currentY = startY + delta * 22;
 					
-					if (Game.touchData[index].Status == TouchStatus.Up || Game.touchData[index].Status == TouchStatus.Cancel)
+					if (Game.touchData[index].Status == TouchStatus.Up || Game.touchData[index].Status == TouchStatus.Canceled)
 					{
 						speed = inertia * 1000;
 

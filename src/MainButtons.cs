@@ -122,7 +122,7 @@ namespace VelroNor
 			// If a save exists, new game asks for confirmation before it is overwritten.
 			if(PlayerPrefs.HasSaveGame(0))
 			{
-				ctrl.SetDialog((int)MenuDialog.Confirm_NewGame);
+				ctrl.SetDialog((int)MenuDialog.NewGamePopup);
 			}
 			else
 			{
@@ -132,12 +132,12 @@ namespace VelroNor
 		
 		public void Button_Credits(Button source)
 		{
-			ctrl.SetDialog((int)MenuDialog.Credits);
+			ctrl.SetDialog((int)MenuDialog.CreditsPopup);
 		}
 		
 		public void Button_Load(Button source)
 		{
-			ctrl.SetDialog((int)MenuDialog.LoadGame);
+			ctrl.SetDialog((int)MenuDialog.LoadGamePopup);
 		}
 		
 		public void Button_Continue(Button source)
@@ -147,7 +147,7 @@ namespace VelroNor
 		
 		public void Button_Language(Button source)
 		{
-			ctrl.SetDialog((int)MenuDialog.Languages);
+			ctrl.SetDialog((int)MenuDialog.LanguageSelect);
 		}
 		
 		public void Button_Sound(Button source)
@@ -176,7 +176,7 @@ namespace VelroNor
 			for(int i=0; i<objs.Length; i++)
 				objs[i].SetActiveRecursively(false);
 			
-			ctrl.SetDialog((int)MenuDialog.Help);
+			ctrl.SetDialog((int)MenuDialog.HelpPopup);
 		}
 	}
 }

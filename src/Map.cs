@@ -170,7 +170,7 @@ namespace VelroNor
                 {
                     // Marks the map-screen step as seen before the popup opens, so returning to
                     // the map does not show it again.
-                    TraderManager.Instance.SetTutorialFinished( Tutorials.MapMap );
+                    TraderManager.Instance.SetTutorialFinished( Tutorials.Map );
                     ctrl.GetDialog<TutorialPopup>( GameDialogs.TutorialPopup ).Setup( (int) TutorialPopupTypes.Map, Tutorials.Map );
                     ctrl.SetDialog( (int) GameDialogs.TutorialPopup );
                 }
@@ -314,7 +314,7 @@ namespace VelroNor
                 // Buttons are disabled while the travel dialog is up so no second destination is
                 // picked.
                 DisableButtons();
-                ctrl.SetDialog( (int) GameDialogs.Travel );
+                ctrl.SetDialog( (int) GameDialogs.TravelPopup );
             }
         }
 

@@ -237,13 +237,13 @@ namespace VelroNor
 
 		public void Activate()
 		{
-			if (ctrl.LastDialog == (int)GameDialogs.TraderPlace)
+			if (ctrl.LastDialog == (int)GameDialogs.Town)
 			{
 				if (!Trader.TraderManager.Instance.IsTutorialFinished(Trader.Tutorials.MarketStart))
 				{
 					Trader.TraderManager.Instance.SetTutorialFinished(Trader.Tutorials.MarketStart);
 					ctrl.GetDialog<TutorialPopup>(GameDialogs.TutorialPopup).Setup(4, Trader.Tutorials.Market);
-					ctrl.SetDialog(GameDialogs.TutorialPopup);
+					ctrl.SetDialog((int)GameDialogs.TutorialPopup);
 				}
 			}
 		}
@@ -349,8 +349,8 @@ namespace VelroNor
 			
 			speed.X = 0.0f;
 			speed.Y = 0.0f;
-			ctrl.GetDialog<SellBuyGoodsPopup>(GameDialogs.BuyGoodsPopup).SetGoods((Trader.Goods)sel);
-			ctrl.SetDialog(GameDialogs.BuyGoodsPopup);
+			ctrl.GetDialog<SellBuyGoodsPopup>(GameDialogs.SellBuyGoodsPopup).SetGoods((Trader.Goods)sel);
+			ctrl.SetDialog((int)GameDialogs.SellBuyGoodsPopup);
 		}
 		
 		public void Update()
@@ -494,13 +494,13 @@ namespace VelroNor
 			HideWagon();
 			HideQuestButton();
 			ctrl.GetDialog<QuestPopup>(GameDialogs.QuestPopup).SetCaller(currentQuest, GameDialogs.Market);
-			ctrl.SetDialog(GameDialogs.QuestPopup);
+			ctrl.SetDialog((int)GameDialogs.QuestPopup);
 		}
 		
 		public void Button_Back( Button source )
 		{
 			gameObject.SetActiveRecursively(false);
-			ctrl.SetDialog(GameDialogs.TraderPlace);
+			ctrl.SetDialog((int)GameDialogs.Town);
 		}
 
 		public void HideQuestButton()

@@ -167,7 +167,7 @@ namespace VelroNor
 		public void Show()
 		{
 			StartShow();
-			ctrl.GetDialog<Town>(GameDialogs.TraderPlace).HideButtons();
+			ctrl.GetDialog<Town>((int)GameDialogs.Town).HideButtons();
 		}
 
 		public override void EndShow()
@@ -236,7 +236,7 @@ namespace VelroNor
 			// selSlot is set only by SaveSlot when the slot is occupied, before this confirmation
 			// panel is shown.
 			Trader.TraderManager.Instance.SaveGame(selSlot);
-			ctrl.SetDialog(GameDialogs.TraderPlace);
+			ctrl.SetDialog((int)GameDialogs.Town);
 		}
 		
 		public void Button_No( Button source )
@@ -246,7 +246,7 @@ namespace VelroNor
 		
 		public void Button_Close( Button source )
 		{
-			ctrl.SetDialog(GameDialogs.TraderPlace);
+			ctrl.SetDialog((int)GameDialogs.Town);
 		}
 		
 		private void ShowPanel( int panel )
@@ -293,7 +293,7 @@ namespace VelroNor
 			if (!PlayerPrefs.HasSaveGame(slot))
 			{
 				Trader.TraderManager.Instance.SaveGame(slot);
-				ctrl.SetDialog(GameDialogs.TraderPlace);
+				ctrl.SetDialog((int)GameDialogs.Town);
 			}
 			else
 			{

@@ -122,7 +122,7 @@ namespace VelroNor
         
         public void Button_Credits_Close(Button source)
         {
-            ctrl.SetDialog((Int32)GameDialogs.Credits);
+            ctrl.SetDialog((Int32)GameDialogs.Cantor);
         }
         
         void SellCarts(int amount)
@@ -130,7 +130,7 @@ namespace VelroNor
             TraderManager.Instance.SellCarts(amount);
             
             // Sale and close both return to the Credits dialog.
-            ctrl.SetDialog((Int32)GameDialogs.Credits);
+            ctrl.SetDialog((Int32)GameDialogs.Cantor);
         }
     }
 }

@@ -96,12 +96,12 @@ namespace VelroNor
         {
             SoundSystem.Instance.PlaySfx(SFX.Diament);
             TraderManager.Instance.SellDiamonds();
-            ctrl.SetDialog((Int32)GameDialogs.Credits);
+            ctrl.SetDialog((Int32)GameDialogs.Cantor);
         }
         
         public void Button_Credits_Close(Button source)
         {
-            ctrl.SetDialog((Int32)GameDialogs.Credits);
+            ctrl.SetDialog((Int32)GameDialogs.Cantor);
         }
     }
 }

@@ -34,7 +34,7 @@ namespace VelroNor
                 if( !TraderManager.Instance.IsTutorialFinished( Tutorials.TavernStart ) )
                 {
                     HideButtons();
-                    TraderManager.Instance.SetTutorialFinished( Tutorials.TavernTavern );
+                    TraderManager.Instance.SetTutorialFinished( Tutorials.TavernStart );
                     ctrl.GetDialog<TutorialPopup>( GameDialogs.TutorialPopup ).Setup( (int) TutorialPopupTypes.Tavern, Tutorials.Tavern );
                     ctrl.SetDialog( (int) GameDialogs.TutorialPopup );
                 }
@@ -91,24 +91,24 @@ namespace VelroNor
         public void Button_BuyBeer( Button source )
         {
             HideButtons();
-            ctrl.SetDialog( (int) GameDialogs.TavernBuyBeerDialog );
+            ctrl.SetDialog( (int) GameDialogs.BuyBeerPopup );
         }
         public void Button_FireMan( Button source )
         {
             HideButtons();
-            ctrl.SetDialog( (int) GameDialogs.TavernFindEmployeeDialog );
+            ctrl.SetDialog( (int) GameDialogs.FireManPopup );
         }
         public void Button_Quest( Button source )
         {
             HideButtons();
             // The quest popup is told to return to the tavern when closed.
-            ctrl.GetDialog<QuestPopup>( GameDialogs.QuestDialog ).SetCaller( currentQuest, GameDialogs.Tavern );
-            ctrl.SetDialog( (int) GameDialogs.QuestDialog );
+            ctrl.GetDialog<QuestPopup>( GameDialogs.QuestPopup ).SetCaller( currentQuest, GameDialogs.Tavern );
+            ctrl.SetDialog( (int) GameDialogs.QuestPopup );
         }
         public void Button_HireMan( Button source )
         {
             HideButtons();
-            ctrl.SetDialog( (int) GameDialogs.TavernEmployeePurchaseDialog );
+            ctrl.SetDialog( (int) GameDialogs.HireManPopup );
         }
     }
 }

@@ -10,6 +10,11 @@ namespace VelroNor
     /// </summary>
     public class Town : MonoBehaviour, IDialog
     {
+        public const int TID_MAP = (int)GameDialogs.Map;
+        public const int TID_TOWN = (int)GameDialogs.Town;
+        public const int TID_MARKET = (int)GameDialogs.Market;
+        public const int TID_CALCULATOR = (int)GameDialogs.Calculator;
+
         protected TraderGame ctrl;
         protected Button[] buttons;
 
@@ -55,17 +60,15 @@ namespace VelroNor
             {
                 // No level-up or tutorial checks when returning from these dialogs, so closing one
                 // does not open another at once.
-                bool cond = ctrl.LastDialog != (int) GameDialogs.Profile &&
-                            ctrl.LastDialog != (int) GameDialogs.ConnectChkQ &&
-                            ctrl.LastDialog != (int) GameDialogs.TutorialPopup &&
-                            ctrl.LastDialog != (int) GameDialogs.Achievment;
+                bool cond = ctrl.LastDialog != (int) GameDialogs.TutorialPopup &&
+                            ctrl.LastDialog != (int) GameDialogs.TitleAchievementPopup;
                 if (cond)
                 {
                     // Checks run in order and only the first match opens a dialog per visit.
                     if (TraderManager.Instance.HasPlayerLevelChanged())
                     {
                         HideButtons();
-                        ctrl.SetDialog((int) GameDialogs.Achievment);
+                        ctrl.SetDialog((int) GameDialogs.TitleAchievementPopup);
                     }
                     else if (!TraderManager.Instance.IsTutorialFinished(Tutorials.Cantor) && TraderManager.Instance.CurrentPlace.HasExchange)
                     {
@@ -218,7 +221,7 @@ namespace VelroNor
             if (TraderManager.Instance.IsTutorialFinished(Tutorials.CantorStart)) TraderManager.Instance.SetTutorialFinished(Tutorials.Cantor);
             SoundSystem.Instance.PlaySfx(SFX.Skrzyp_1);
             TraderManager.Instance.CurrentPlace.Exchange.OnEnter();
-            ctrl.SetDialog((int)GameDialogs.Exchange);
+            ctrl.SetDialog((int)GameDialogs.Cantor);
         }
 
         public void Button_Market(Button source)

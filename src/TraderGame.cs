@@ -17,6 +17,8 @@ namespace VelroNor
     /// </summary>
     public class TraderGame : MonoBehaviour, IDialogController
     {
+        public const int TID_CALCULATOR = (int)GameDialogs.Calculator;
+
         private int[] _ids;
         protected IDialog[] dialogs;
         protected GameObject bkg;

@@ -10,6 +10,8 @@ namespace VelroNor
 	/// </summary>
 	public class TraderMenu : MonoBehaviour, IDialogController
 	{
+		public const int DLG_MAIN = (int)MenuDialog.MainButtons;
+
 		private int[] _ids;
 		
 		protected IDialog[] dialogs;
