@@ -39,6 +39,11 @@ namespace Trader.Tests
 				new int[] { p.Cash, p.Day, p.People, p.Carts, p.Maps, p.Load, p.GetMaximumLoad(), p.ValueOfCashAndBag, p.Level });
 			Assert.Equal(0, p.GetQuantityOf(Goods.Food));
 			Assert.Equal(0, tm.CurrentPlace.ID);
+			PlayerPrefs.Load();
+			new Localization();
+			Assert.Equal("Valdor", tm.CurrentPlace.Name);
+			Assert.Equal("Olive oil", tm.PriceList[(int)Goods.OliveOil].name);
+			Assert.Equal("First sea voyage", TraderGlobals.Instance.achievments[3]);
 			Assert.Equal(PlaceType.City, tm.CurrentPlace.Type);
 			Assert.True(tm.CurrentPlace.HasMarket && tm.CurrentPlace.HasBar && tm.CurrentPlace.HasExchange);
 			Assert.Equal(new int[] { 1, 3 }, tm.CurrentPlaceConnections.ConvertAll(c => c.targetID).ToArray());
