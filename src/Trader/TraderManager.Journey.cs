@@ -196,8 +196,9 @@ namespace Trader
 
 		#region End of the game, titles
 		/// <summary>
-		/// Stranded: even selling here every good, the diamonds (at an exchange) and all carts but
-		/// one, and keeping one man, the cheapest route cannot be paid.
+		/// Stranded: even after what this place allows (selling every good its market buys; at an
+		/// exchange the diamonds and the carts that CanSellCarts then allows; at a tavern dismissing
+		/// the men that CanSackPeople then allows), the cheapest route cannot be paid.
 		/// </summary>
 		public bool IsGameOver
 		{
@@ -205,14 +206,23 @@ namespace Trader
 			{
 				if (HaveWon)
 					return false;
+				int worth = player.Cash, load = player.Load, carts = player.Carts, people = player.People;
+				for (int g = 0; g < (int)Goods.Diamonds; g++)
+				{
+					worth += GetMaxSell((Goods)g) * GetSellPrice((Goods)g);
+					load -= GetMaxSell((Goods)g) * GetWeight((Goods)g);
+				}
+				if (CurrentPlace.HasExchange)
+				{
+					while (carts > 1 && load <= (carts - 1) * TraderGlobals.CART_CAPACITY)
+						carts--;
+					worth += player.AmountOfDiamonds * DiamondPrice + (player.Carts - carts) * TraderGlobals.CART_SELL_PRICE;
+				}
+				if (CurrentPlace.HasBar)
+					people = Math.Min(people, Math.Max(TraderGlobals.MIN_PEOPLE, carts * TraderGlobals.PEOPLE_PER_CART));
 				int cheapest = int.MaxValue;
 				foreach (Connection c in CurrentPlaceConnections)
-					cheapest = Math.Min(cheapest, TravelCost(c, TraderGlobals.MIN_PEOPLE, 1));
-				int worth = player.Cash + (player.Carts - 1) * TraderGlobals.CART_SELL_PRICE;
-				for (int g = 0; g < (int)Goods.Diamonds; g++)
-					worth += GetMaxSell((Goods)g) * GetSellPrice((Goods)g);
-				if (CurrentPlace.HasExchange)
-					worth += player.AmountOfDiamonds * DiamondPrice;
+					cheapest = Math.Min(cheapest, TravelCost(c, people, carts));
 				return worth < cheapest;
 			}
 		}

@@ -150,6 +150,24 @@ namespace Trader.Tests
 			tm.player.People = 3;
 			Assert.False(tm.IsGameOver);					// 7 + 4, once two men are sacked
 
+			// Brenna has no exchange to sell the second cart at, and each cart keeps its man: 2 < 17.
+			tm.player.RemoveGoods(Goods.Food, 1);
+			tm.player.ChangeCash(2 - tm.player.Cash);
+			tm.player.People = tm.player.Carts = 2;
+			tm.currentPlaceId = 1;
+			Assert.True(tm.IsGameOver);
+			tm.currentPlaceId = 0;
+			Assert.False(tm.IsGameOver);					// 2 + 100 for a cart at Valdor's exchange
+
+			// Greyrock Mine has no tavern to dismiss 15 of 16 men at: 69 < 10 + 3 × (2 × 16 + 1).
+			tm.player.ChangeCash(69 - tm.player.Cash);
+			tm.player.People = 16;
+			tm.player.Carts = 1;
+			tm.currentPlaceId = 6;
+			Assert.True(tm.IsGameOver);
+			tm.currentPlaceId = 3;
+			Assert.False(tm.IsGameOver);					// Karvik's tavern: 5 + 2 × 3 to Olden
+
 			PlayerPrefs.achievements[15] = 0;
 			Assert.False(tm.HaveWon);
 			tm.player.ChangeCash(TraderGlobals.WIN_AMOUNT - tm.player.ValueOfCashAndBag);
