@@ -49,6 +49,7 @@ namespace VelroNor
 			}
 			else
 			{
+				text.Text = Localization.current["M_HMenQuestion"];
 				// Each larger amount is offered only if the whole amount can be hired.
 				buttons[1].SetActive(Trader.TraderManager.Instance.CanBuyPeople(1));
 				buttons[2].SetActive(Trader.TraderManager.Instance.CanBuyPeople(2));

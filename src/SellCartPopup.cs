@@ -129,7 +129,7 @@ namespace VelroNor
         {
             TraderManager.Instance.SellCarts(amount);
             
-            // Sale and close both return to the Credits dialog.
+            // Sale and close both return to the exchange.
             ctrl.SetDialog((Int32)GameDialogs.Cantor);
         }
     }

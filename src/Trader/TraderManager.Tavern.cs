@@ -95,11 +95,12 @@ namespace Trader
 				b.dialog = string.Format(Localization.current["BM_MAP"], b.mapCost);
 			else
 			{
-				// A good traded at another place.
+				// A good traded at another place; a tip to buy there names a good that place sells.
+				bool down = offer == BeerManOffer.SpecialOffer && random.Next(2) != 0;
 				List<int> tips = new List<int>();
 				for (int p = 0; p < places.Length; p++)
 					for (int g = 0; g < (int)Goods.Diamonds; g++)
-						if (p != currentPlaceId && prices[p, g, (int)PricesArray.Availability] >= 0)
+						if (p != currentPlaceId && prices[p, g, (int)PricesArray.Availability] >= 0 && (!down || TraderGlobals.stock[p, g] > 0))
 							tips.Add(p * TraderGlobals.goods.GetLength(0) + g);
 				int tip = tips[random.Next(tips.Count)];
 				int place = tip / TraderGlobals.goods.GetLength(0);
@@ -110,7 +111,7 @@ namespace Trader
 				{
 					b.dialog = string.Format(Localization.current["BM_INFO"], placeName, goodName, prices[place, good, (int)PricesArray.Price]);
 				}
-				else if (random.Next(2) == 0)
+				else if (!down)
 				{
 					prices[place, good, (int)PricesArray.Price] = TraderGlobals.goods[good, (int)GoodsArr.MaxPrice];
 					prices[place, good, (int)PricesArray.Trend] = -1;

@@ -27,8 +27,8 @@ namespace Trader.Tests
 			Assert.Equal(Localization.current["BM_DEFAULT_" + b.imageId], b.dialog);
 			Assert.Equal(BeerManOffer.Drunk, tm.BuyBeer(DrinkType.BigBeer, 1).offerType);
 
-			// The highest roll: a price, a tip, a map. Tips name the last good traded elsewhere,
-			// Jewelry in Marisport (5).
+			// The highest roll: a price, a tip, a map. The price names the last good traded elsewhere,
+			// Jewelry in Marisport (5); the tip to buy cheap the last one sold there, Spices.
 			tm.random = new ScriptedRandom(0.99);
 			int price = tm.prices[5, (int)Goods.Jewelry, (int)PricesArray.Price];
 			b = tm.BuyBeer(DrinkType.SmallBeer, 0);
@@ -36,8 +36,8 @@ namespace Trader.Tests
 			Assert.Equal("\"I was in Marisport lately. Jewelry sold there for " + price + " gold.\"", b.dialog);
 			b = tm.BuyBeer(DrinkType.MiddleBeer, 1);
 			Assert.Equal(BeerManOffer.SpecialOffer, b.offerType);
-			Assert.Equal(new int[] { 300, 1 }, new int[] { tm.prices[5, (int)Goods.Jewelry, (int)PricesArray.Price], tm.prices[5, (int)Goods.Jewelry, (int)PricesArray.Trend] });
-			Assert.Contains("Jewelry is dirt cheap in Marisport", b.dialog);
+			Assert.Equal(new int[] { 100, 1 }, new int[] { tm.prices[5, (int)Goods.Spices, (int)PricesArray.Price], tm.prices[5, (int)Goods.Spices, (int)PricesArray.Trend] });
+			Assert.Contains("Spices is dirt cheap in Marisport", b.dialog);
 			b = tm.BuyBeer(DrinkType.BigBeer, 2);
 			Assert.Equal(BeerManOffer.Map, b.offerType);
 			Assert.Contains(b.mapCost + " gold", b.dialog);
