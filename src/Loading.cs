@@ -120,7 +120,7 @@ namespace VelroNor
                 graphics.Clear();
                 if (Game.NeedScissors)
                 {
-                    graphics.Enable(EnableMode.ScissorTest, false);
+                    graphics.Enable(EnableMode.ScissorTest, true);
                 }
                 lastLoadingFrameTime = Time.time;
                 objectCount = -nr;

@@ -330,9 +330,10 @@ namespace VelroNor
         public void SetButtonsState( bool state )
         {
             if( activeBtns == null ) return;
+            // The last button is the current place, whose marker the flag replaces.
             for( int i = 0 ; i < activeBtns.Count ; i++ )
             {
-                activeBtns[ i ].objs[ 0 ].SetRendererEnabled( state );
+                activeBtns[ i ].objs[ 0 ].SetRendererEnabled( state && i < activeBtns.Count - 1 );
                 activeBtns[ i ].enabled = state;
             }
         }

@@ -459,11 +459,11 @@ namespace VelroNor
 				}
 				else
 				{
-					// Fling speed decays toward zero; below 1 the list stops and snaps to a whole
-					// row.
+					// Fling speed decays toward zero; below 1 either way the list stops and snaps
+					// to a whole row.
 					speed = Vector2.Lerp(speed, Vector2.Zero, Time.deltaTime * 3.0f);
 					currentY += Time.deltaTime * speed;
-					if (speed.Y < 1.0f)
+					if (FMath.Abs(speed.Y) < 1.0f)
 					{
 						speed.Y = 0;
 						currentY.Y = FMath.Floor((currentY.Y + height - 0.1f) / height) * height;

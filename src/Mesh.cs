@@ -282,9 +282,11 @@ namespace VelroNor
 					c.Y = vertices[index+1];
 					c.Z = vertices[index+2];
 					
-					// Winding is not flipped on alternate strip triangles; a and b slide forward
-					// one vertex each step.
-					n = Vector3.Normalize(Vector3.Cross((c-a),(b-a)));
+					// Alternate strip triangles wind the other way, so their cross product is taken
+					// the other way round; a and b slide forward one vertex each step. A degenerate
+					// joining triangle (a repeated index) has no area and adds nothing.
+					n = (i & 1) == 0 ? Vector3.Cross((c-a),(b-a)) : Vector3.Cross((b-a),(c-a));
+					if (n.LengthSquared() > 0.0f) n = Vector3.Normalize(n);
 					
 					index = triangles[i+0]*3;
 					normals[index+0] += n.X;

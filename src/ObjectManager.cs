@@ -657,9 +657,9 @@ namespace VelroNor
 					break;
 					
 				default:
-					// An unknown behaviour type only logs. Its data is not consumed, so any
-					// records after it are read from the wrong position.
-					Console.WriteLine("UNKNOWN: " + (int)type + " prev " + prev);
+					// An unknown behaviour type stops the load, since its data cannot be skipped and
+					// the records after it would be read from the wrong position.
+					throw new Exception("UNKNOWN: " + (int)type + " prev " + prev);
 					break;
 				}
 
@@ -744,8 +744,8 @@ namespace VelroNor
 
 		private void AttachAnimationNow(GameObject go)
 		{
-			go.animation.SetTargets();
-			for (int i = 0; i < go.children.Count; i++) StartNow(go.children[i]);
+			if (go.animation != null) go.animation.SetTargets();
+			for (int i = 0; i < go.children.Count; i++) AttachAnimationNow(go.children[i]);
 		}
 
 		private void StartNow(GameObject go)

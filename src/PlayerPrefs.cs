@@ -190,25 +190,28 @@ namespace VelroNor
 				File.Move(ProfileTempPath, ProfileSavePath);
 			}
 
-			PSSBinaryReader fileIn = new PSSBinaryReader(File.OpenRead(ProfileSavePath));
-			int version = fileIn.ReadInt32();
+			// The file is closed also when a short file throws, so the defaults can replace it.
+			using (PSSBinaryReader fileIn = new PSSBinaryReader(File.OpenRead(ProfileSavePath)))
+			{
+				int version = fileIn.ReadInt32();
 			
-			if (version != PlayerPrefs.VERSION_CURRENT)//file from older/newer app version, load default values
-			{
-				fileIn.Close();
-				// SetDefaults commits, which overwrites the mismatched file with the current
-				// layout.
-				SetDefaults();
-			}
-			else
-			{
-				languageID = fileIn.ReadInt32();
-				flags = (PlayerPrefsFlags)fileIn.ReadInt32();
-				for(int i = 0; i < achievements.Length; ++i){
-					achievements[i] = (AchFlags)fileIn.ReadInt32();
+				if (version != PlayerPrefs.VERSION_CURRENT)//file from older/newer app version, load default values
+				{
+					fileIn.Close();
+					// SetDefaults commits, which overwrites the mismatched file with the current
+					// layout.
+					SetDefaults();
 				}
-				hasAchievement = HasAchievementToShow();
-				fileIn.Close();
+				else
+				{
+					languageID = fileIn.ReadInt32();
+					flags = (PlayerPrefsFlags)fileIn.ReadInt32();
+					for(int i = 0; i < achievements.Length; ++i){
+						achievements[i] = (AchFlags)fileIn.ReadInt32();
+					}
+					hasAchievement = HasAchievementToShow();
+					fileIn.Close();
+				}
 			}
 		}
 		
@@ -216,15 +219,17 @@ namespace VelroNor
 		{
 			// Written to a temp file first so a crash mid-write never leaves a truncated main
 			// file.
-			PSSBinaryWriter fileOut = new PSSBinaryWriter(File.Open(ProfileTempPath, FileMode.Create));
-			
-			fileOut.Write(PlayerPrefs.VERSION_CURRENT);
-			fileOut.Write(languageID);
-			fileOut.Write((int)flags);
-			for(int i = 0; i < achievements.Length; ++i){
-				fileOut.Write((int)achievements[i]);
+			// A failed write still closes the temp file, so the next commit can replace it.
+			using (PSSBinaryWriter fileOut = new PSSBinaryWriter(File.Open(ProfileTempPath, FileMode.Create)))
+			{
+				fileOut.Write(PlayerPrefs.VERSION_CURRENT);
+				fileOut.Write(languageID);
+				fileOut.Write((int)flags);
+				for(int i = 0; i < achievements.Length; ++i){
+					fileOut.Write((int)achievements[i]);
+				}
+				fileOut.Close ();
 			}
-			fileOut.Close ();
 			
 			// The rename needs the target gone; between delete and move only the temp file exists,
 			// which LoadPrefs recovers.

@@ -89,7 +89,19 @@ public class SoundSystem
 
 	private void Start()
 	{
+		//Init
+		players = new SoundPlayer[sfxNames.Length];
+		sounds = new Sound[sfxNames.Length];
+
+		// Only the first STATIC_SFX_COUNT effects are loaded up front; the rest stay null until
+		// played.
+		for (int i = 0; i < STATIC_SFX_COUNT; ++i)
+		{
+			players[i] = LoadSfx(sfxNames[i]).CreatePlayer();
+		}
+
 		thread = new Thread(CommmandDispatch);
+		thread.IsBackground = true;
 		thread.Start();
 	}
 
@@ -121,8 +133,7 @@ public class SoundSystem
 		if (sfx == SFX.None)
 			return;
 
-		// players is created on the worker thread, so calling this before that thread has run its
-		// init throws on the null lock target.
+		// players and the preloaded effects are created by Create, before the worker starts.
 		lock (players)
 		{
 			if ((int)sfx >= STATIC_SFX_COUNT) //is discardable
@@ -201,7 +212,8 @@ public class SoundSystem
 		{
 			if (players[(int)sfx] == null)
 			{
-				players[(int)sfx] = LoadSfx(sfxNames[(int)sfx]).CreatePlayer();
+				sounds[(int)sfx] = LoadSfx(sfxNames[(int)sfx]);
+				players[(int)sfx] = sounds[(int)sfx].CreatePlayer();
 				discardableSFXPlaying++;
 			}
 			players[(int)sfx].Loop = loop;
@@ -221,6 +233,8 @@ public class SoundSystem
 			{
 				players[(int)sfx].Dispose();
 				players[(int)sfx] = null;
+				sounds[(int)sfx].Dispose();
+				sounds[(int)sfx] = null;
 
 				discardableSFXPlaying--;
 
@@ -243,16 +257,6 @@ public class SoundSystem
 	/// </summary>
 	private void CommmandDispatch()
 	{
-		//Init
-		players = new SoundPlayer[sfxNames.Length];
-
-		// Only the first STATIC_SFX_COUNT effects are loaded up front; the rest stay null until
-		// played.
-		for (int i = 0; i < STATIC_SFX_COUNT; ++i)
-		{
-			players[i] = LoadSfx(sfxNames[i]).CreatePlayer();
-		}
-
 		int currentMusic = -1;
 
 		while (true)
@@ -276,8 +280,9 @@ public class SoundSystem
 				}
 			}
 
-			// The queue is filled from other threads under the players lock but drained here
-			// without it.
+			// The queue is filled from other threads under the players lock and drained here
+			// under it too.
+			lock (players)
 			while (cmdQueue.Count > 0)
 			{
 				ISoundCommand cmd = cmdQueue.Dequeue();
@@ -287,11 +292,13 @@ public class SoundSystem
 			switch (state)
 			{
 				case MusicState.None:
+					lock (players)
 					if (bgmPlayer != null)
 					{
 						bgmPlayer.Stop();
 						bgmPlayer.Dispose();
 						bgmPlayer = null;
+						bgm.Dispose();
 					}
 
 					int rnd = 1;
@@ -304,7 +311,8 @@ public class SoundSystem
 
 					currentMusic = rnd;
 
-					bgmPlayer = new Bgm(string.Format(MUSIC_PATH, currentMusic)).CreatePlayer();
+					bgm = new Bgm(string.Format(MUSIC_PATH, currentMusic));
+					bgmPlayer = bgm.CreatePlayer();
 					bgmPlayer.Volume = 0.0f;
 					bgmPlayer.Play();
 
@@ -332,11 +340,13 @@ public class SoundSystem
 				case MusicState.Playing:
 					// When a track ends, the player is released and state None picks the next
 					// track on the following pass.
+					lock (players)
 					if (bgmPlayer.Status == BgmStatus.Stopped)
 					{
 						bgmPlayer.Stop();
 						bgmPlayer.Dispose();
 						bgmPlayer = null;
+						bgm.Dispose();
 						state = MusicState.None;
 					}
 					break;
@@ -355,8 +365,10 @@ public class SoundSystem
 		};
 
 	protected SoundPlayer[] players;
+	protected Sound[] sounds;
 
 	protected BgmPlayer bgmPlayer = null;
+	protected Bgm bgm;
 
 	//music thread variables
 	private static SoundSystem instance;

@@ -225,8 +225,8 @@ namespace VelroNor
         
         public bool IsPlaying(string name)
         {
-            // The indexer on states throws for an unknown name.
-            if (this.isPlaying && this.states[name].enabled)
+            // A name with no state is not playing.
+            if (this.isPlaying && this.HasState(name) && this[name].enabled)
                 return true;
             else
                 return false;
@@ -376,8 +376,8 @@ namespace VelroNor
             this.pssTargetType = (PSSAnimationCurveDataTarget)reader.ReadInt32();
             
             int curveType = reader.ReadInt32();
-            // Only curve type 1 carries curve data. Otherwise curve stays null, and Update would
-            // fail once a target is found.
+            // Only curve type 1 carries curve data. Otherwise curve stays null, and Update skips
+            // it.
             if(curveType == 1)
             {
                 AnimationCurveType type = (AnimationCurveType)reader.ReadInt32();
@@ -435,7 +435,8 @@ namespace VelroNor
             if (this.targetGO == null)
                 this.targetGO = this.objectManager.FindByName(go, this.path);
            
-           if (cloneMaterials)
+           // A path that matches no object leaves the curve without a target, which Update skips.
+           if (cloneMaterials && this.targetGO != null)
            {
                if (this.pssTargetType == PSSAnimationCurveDataTarget.ColorR || 
                    this.pssTargetType == PSSAnimationCurveDataTarget.ColorG ||
@@ -455,7 +456,7 @@ namespace VelroNor
 
         public void Update(float time, float weight)
         {
-            if (this.targetGO == null)
+            if (this.targetGO == null || this.curve == null)
                 return;
             
             // The weight scales the absolute value written, not a blend with the existing value,
@@ -767,21 +768,22 @@ namespace VelroNor
             {
                 Keyframe thisKeyframe = this.keyframes[i];
                 // The first key whose time is at or after the given time closes the segment, and
-                // the Hermite basis blends the two keys with their tangents. Both ends use
-                // outTangent.
+                // the Hermite basis blends the two keys with their tangents, the first key's
+                // outTangent and the second's inTangent, scaled by the segment's length.
                 if(thisKeyframe.time >= time)
                 {
-                    float alpha = (time - prevKeyframe.time) / (thisKeyframe.time - prevKeyframe.time);
+                    float duration = thisKeyframe.time - prevKeyframe.time;
+                    float alpha = (time - prevKeyframe.time) / duration;
                     float alphaSqr = alpha * alpha;
                     float alphaCub = alphaSqr * alpha;
-                    return (2f * alphaCub - 3f * alphaSqr + 1f) * prevKeyframe.value + (alphaCub - 2f * alphaSqr + alpha) * prevKeyframe.outTangent + (3f * alphaSqr - 2f * alphaCub) * thisKeyframe.value + (alphaCub - alphaSqr) * thisKeyframe.outTangent;
+                    return (2f * alphaCub - 3f * alphaSqr + 1f) * prevKeyframe.value + (alphaCub - 2f * alphaSqr + alpha) * prevKeyframe.outTangent * duration + (3f * alphaSqr - 2f * alphaCub) * thisKeyframe.value + (alphaCub - alphaSqr) * thisKeyframe.inTanget * duration;
                 }
                 
                 prevKeyframe = thisKeyframe;
             }
             
-            // A time later than the last key returns 0, not the last value.
-            return 0.0f;
+            // A time later than the last key, or a single key, holds the last value.
+            return prevKeyframe.value;
         }
         
         public IAnimationCurve CloneCurve()
@@ -963,6 +965,7 @@ namespace VelroNor
             
             // currentTime is left unwrapped so it can grow without bound under Loop and PingPong;
             // only time is wrapped into the clip range before it is applied.
+            float lastCurrentTime = currentTime;
             currentTime += Time.deltaTime*this.speed;
             switch(this.wrapMode)
             {
@@ -995,9 +998,13 @@ namespace VelroNor
                 case WrapMode.Loop:
                     // With length 2 and currentTime 5.5, time becomes 1.5.
                     this.time = FMath.Repeat(currentTime, 0, length);
+                    // Each new pass fires the clip's events again.
+                    if (FMath.Repeat(lastCurrentTime, 0, length) > this.time) this.eventIndex = 0;
                     break;
                 case WrapMode.PingPong:
                     this.time = Helpers.PingPong(currentTime, this.length);
+                    // Each new forward pass fires the clip's events again.
+                    if (FMath.Repeat(lastCurrentTime, 0, length * 2) > FMath.Repeat(currentTime, 0, length * 2)) this.eventIndex = 0;
                     break;
             }
 
@@ -1007,7 +1014,7 @@ namespace VelroNor
                 {
                     // Events must be sorted by time; the while loop fires every event passed since
                     // the last frame, so a long frame can fire several at once, and each fires
-                    // once per pass until Rewind resets eventIndex.
+                    // once per pass; Rewind and each new Loop or PingPong pass reset eventIndex.
                     while(this.eventIndex < this.clip.events.Length && this.clip.events[this.eventIndex].time <= this.time)
                     {
                         this.animation.owner.OnAnimationEvent(this.clip.events[this.eventIndex]);

@@ -24,6 +24,8 @@ namespace VelroNor {
 		}
 
 		public Texture (int width, int height, uint color) : base("texture") {
+			this.width = width;
+			this.height = height;
 			texture = new Texture2D (width, height, false, PixelFormat.Rgba);
 			uint[] newPixels = new uint[width * height];
 			for (int i = 0; i < newPixels.Length; i++) {

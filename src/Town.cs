@@ -90,6 +90,7 @@ namespace VelroNor
                     }
                     else if (!TraderManager.Instance.IsTutorialFinished(Tutorials.Tavern) && TraderManager.Instance.CurrentPlace.HasBar)
                     {
+                        buttons[0].gameObject.SetActiveRecursively(false);
                         TraderManager.Instance.SetTutorialFinished(Tutorials.TavernStart);
                         ctrl.GetDialog<TutorialPopup>((int)GameDialogs.TutorialPopup).Setup((int)TutorialPopupTypes.Town,
                                                                               Tutorials.Tavern);

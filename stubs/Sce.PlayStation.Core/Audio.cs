@@ -13,6 +13,10 @@ namespace Sce.PlayStation.Core.Audio
 		{
 			return new BgmPlayer();
 		}
+
+		public void Dispose()
+		{
+		}
 	}
 
 	public class BgmPlayer
@@ -67,6 +71,10 @@ namespace Sce.PlayStation.Core.Audio
 		public SoundPlayer CreatePlayer()
 		{
 			return new SoundPlayer();
+		}
+
+		public void Dispose()
+		{
 		}
 	}
 

@@ -70,6 +70,11 @@ namespace Sce.PlayStation.Core
 			Z = z;
 		}
 
+		public float LengthSquared()
+		{
+			return X * X + Y * Y + Z * Z;
+		}
+
 		public static Vector3 Cross(Vector3 a, Vector3 b)
 		{
 			return new Vector3(a.Y * b.Z - a.Z * b.Y, a.Z * b.X - a.X * b.Z, a.X * b.Y - a.Y * b.X);

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using Sce.PlayStation.Core;
 using Sce.PlayStation.Core.Graphics;
+using Sce.PlayStation.Core.Imaging;
 using Sce.PlayStation.Core.Input;
 using VelroNor;
 using Xunit;
@@ -27,7 +28,7 @@ namespace Trader.Tests
 			w.Write(name);
 		}
 
-		static void GameObjectRecord(PSSBinaryWriter w, GameObjectType type, int id, string name, Vector3 pos, int parent, int mesh, int material)
+		static void GameObjectRecord(PSSBinaryWriter w, GameObjectType type, int id, string name, Vector3 pos, int parent, int mesh, int material, int animation = -1)
 		{
 			w.Write((int)type);
 			Header(w, id, name);
@@ -42,7 +43,7 @@ namespace Trader.Tests
 			w.Write(parent);
 			w.Write(mesh);
 			w.Write(material);
-			w.Write(-1);		// animation
+			w.Write(animation);
 			w.Write(true);		// renderer enabled
 		}
 
@@ -64,9 +65,23 @@ namespace Trader.Tests
 				w.Write((int)ShaderType.Font); w.Write(100); w.Write(3000);
 				w.Write(1);		// materials
 				Header(w, 2, "material");
-				w.Write(1); w.Write(3000); w.Write(new Vector4(1, 1, 1, 1)); w.Write(1); w.Write(-1);
-				w.Write(0);		// clips
-				w.Write(0);		// animations
+				w.Write(1); w.Write(3000); w.Write(new Vector4(1, 1, 1, 1)); w.Write(1); w.Write(8);	// no texture 8
+				w.Write(1);		// clips
+				Header(w, 6, "wave");
+				w.Write(2f); w.Write(30f); w.Write((int)WrapMode.Loop);
+				w.Write(3);		// curves: the caption's Y rises 2 in 2 s, its X has no data, a colour has no object
+				w.Write("caption"); w.Write((int)PSSAnimationCurveDataTarget.LocalPositionY); w.Write(1);
+				w.Write((int)AnimationCurveType.Keyframes); w.Write(2);
+				w.Write(0f); w.Write(0f); w.Write(0f); w.Write(1f);
+				w.Write(2f); w.Write(2f); w.Write(1f); w.Write(0f);
+				w.Write("caption"); w.Write((int)PSSAnimationCurveDataTarget.LocalPositionX); w.Write(0);
+				w.Write("missing"); w.Write((int)PSSAnimationCurveDataTarget.ColorR); w.Write(1);
+				w.Write((int)AnimationCurveType.Const); w.Write(0.5f);
+				w.Write(1);		// events
+				w.Write(0.5f); w.Write("Ping"); w.Write(""); w.Write(0f); w.Write(0); w.Write(-1);
+				w.Write(1);		// animations
+				Header(w, 7, "animation");
+				w.Write(false); w.Write(true); w.Write((int)WrapMode.Default); w.Write(6); w.Write(new int[] { 6 });
 				w.Write(1);		// meshes
 				Header(w, 3, "quad");
 				w.Write((int)DrawMode.Triangles);
@@ -105,7 +120,7 @@ namespace Trader.Tests
 				GameObjectRecord(w, GameObjectType.Camera, 10, "Main Camera", new Vector3(0, 0, 10), -1, -1, -1);
 				w.Write(2f); w.Write(0.3f); w.Write(100f); w.Write(0f); w.Write((int)ClearMask.Color);
 				w.Write(60f); w.Write(true); w.Write(-1); w.Write(new Vector4(0, 0, 0, 1));
-				GameObjectRecord(w, GameObjectType.Sprite, 20, "button", Vector3.Zero, -1, 3, 2);
+				GameObjectRecord(w, GameObjectType.Sprite, 20, "button", Vector3.Zero, -1, 3, 2, 7);
 				w.Write(4); w.Write(0);
 				GameObjectRecord(w, GameObjectType.SpriteText, 30, "caption", Vector3.Zero, 20, -1, 2);
 				w.Write(5); w.Write("M_Ok"); w.Write(true);
@@ -131,8 +146,7 @@ namespace Trader.Tests
 			ObjectManager.Instance.Update();
 		}
 
-		[Fact]
-		public void SceneLoadsAndItsButtonClicks()
+		ObjectManager LoadScene()
 		{
 			TestGame.Start();
 			Directory.CreateDirectory(ObjectManager.SCENEPATH);
@@ -154,6 +168,13 @@ namespace Trader.Tests
 			om.Start();
 			om.UpdateMatrixes();
 			om.SortButtons();
+			return om;
+		}
+
+		[Fact]
+		public void SceneLoadsAndItsButtonClicks()
+		{
+			ObjectManager om = LoadScene();
 
 			Sprite sprite = om.GetObject<Sprite>(20);
 			SpriteText caption = om.GetObject<SpriteText>(30);
@@ -161,6 +182,7 @@ namespace Trader.Tests
 			Assert.Same(sprite, om.GetObject<GameObject>(22));
 			Assert.Same(caption, om.FindByName(sprite, "caption"));
 			Assert.Equal("OK", Localization.current["M_Ok"]);
+			Assert.Equal(2, om.GetObject<Material>(2).texture.width);
 
 			// A touch outside the button does nothing; Down then Up on it calls its handler.
 			Touch(1, 0.45f, 0.45f, TouchStatus.Down);
@@ -191,6 +213,69 @@ namespace Trader.Tests
 			Assert.Equal(0f, caption.TotalWidth);
 			Assert.Equal(0f, caption.GetLocalAABB().max.X);
 			Assert.True(caption.IsRenderable);
+
+			// The screen's centre lies under the camera, wherever it has moved.
+			VelroNor.Camera camera = om.GetObject<VelroNor.Camera>(10);
+			camera.localPosition.X = 1;
+			om.UpdateMatrixes();
+			Game.screenRect = new ImageRect(0, 0, 960, 544);
+			Vector3 centre = new Vector3(480, 272, 0);
+			Vector3 world;
+			camera.ScreenToWorldPoint(ref centre, out world);
+			Assert.Equal(1f, world.X, 3);
+			Assert.Equal(0f, world.Y, 3);
+		}
+
+		[Fact]
+		public void AnimationPlaysItsClipInLoops()
+		{
+			ObjectManager om = LoadScene();
+			Sprite sprite = om.GetObject<Sprite>(20);
+			GameObject caption = om.GetObject<GameObject>(30);
+			Animation animation = sprite.animation;
+			int pings = 0;
+			sprite.clipEventDelegate += e => pings++;
+
+			// Tangents count per second over the 2 s between keys; past the last key its value holds.
+			animation.Sample("wave", 1f);
+			Assert.Equal(1f, caption.localPosition.Y, 3);
+			animation.Sample("wave", 3f);
+			Assert.Equal(2f, caption.localPosition.Y, 3);
+
+			// 4.8 s of a 2 s loop passes the event's time three times.
+			animation.Play("wave");
+			Game.touchData = new List<TouchData>();
+			Time.deltaTime = 0.4f;
+			for (int i = 0; i < 12; i++)
+				om.Update();
+			Assert.Equal(3, pings);
+			Assert.True(animation.IsPlaying("wave"));
+			Assert.False(animation.IsPlaying("none"));
+		}
+
+		[Fact]
+		public void StripNormalsFaceOneWay()
+		{
+			TestGame.Start();
+			Mesh strip = new Mesh("strip");
+			strip.vertices = new float[] { 0, 0, 0, 0, 1, 0, 1, 0, 0, 1, 1, 0, 2, 0, 0 };
+			strip.triangles = new ushort[] { 0, 1, 2, 3, 4 };
+			strip.Clear(5, 5, DrawMode.TriangleStrip);
+			strip.RecalculateNormals();
+			for (int v = 0; v < 5; v++)
+				Assert.Equal(strip.normals[2], strip.normals[v * 3 + 2]);
+			Assert.Equal(1f, Math.Abs(strip.normals[2]));
+		}
+
+		[Fact]
+		public void LoadingScreenLeavesTheScissorTestOn()
+		{
+			TestGame.Start();
+			Game.NeedScissors = true;
+			Game.graphics.Enable(EnableMode.ScissorTest, true);
+			Game.LoadingSceneUpdate(-10);
+			Game.NeedScissors = false;
+			Assert.True(Game.graphics.IsEnabled(EnableMode.ScissorTest));
 		}
 
 		[Fact]
