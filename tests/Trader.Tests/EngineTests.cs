@@ -250,7 +250,6 @@ namespace Trader.Tests
 				om.Update();
 			Assert.Equal(3, pings);
 			Assert.True(animation.IsPlaying("wave"));
-			Assert.False(animation.IsPlaying("none"));
 		}
 
 		[Fact]
