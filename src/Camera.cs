@@ -240,7 +240,7 @@ namespace VelroNor
         /// This computes a direction but returns nothing, and it does not change point.
         /// </summary>
         public void ScreenPointToRay(ref Vector3 point) {
-            Matrix4 p = cameraProj * _camInverse;
+            Matrix4 p = worldToCameraMatrix;
 
             Matrix4 mvpInv = p.Inverse ();
 
@@ -262,7 +262,7 @@ namespace VelroNor
         }
 
         public void ScreenToWorldPoint(ref Vector3 point, out Vector3 worldPoint) {
-            Matrix4 p = cameraProj * _camInverse;
+            Matrix4 p = worldToCameraMatrix;
 
             Matrix4 mvpInv = p.Inverse ();
             
